@@ -17,6 +17,9 @@ Message dispatch(Message msg);
 
 
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 
 
 namespace ADAM_Executive_Prototype
@@ -67,9 +70,7 @@ namespace ADAM_Executive_Prototype
             msg.body = "Lib received message #" + count.ToString() + ":\r\n" + msg.body;
             ++count;
             // Swapping source and destination addresses the reply back to the sender.
-            string temp = msg.source;
-            msg.source = msg.destin;
-            msg.destin = temp;
+            msg = msg.swap(msg);
             base.PostRemoteMessage(msg);
             // Returning null means the reply goes out only through PostRemoteMessage.
             return null;
@@ -95,8 +96,34 @@ namespace ADAM_Executive_Prototype
             set { type_ = value; }
         }
 
+        /// <summary>
+        /// Self-test: sends each line read from standard input to the library as a message body,
+        /// and prints the body of each reply, received on MBUI's port 2048.
+        /// </summary>
         private static void Main(string[] args)
         {
+            Console.Write("\n  Test Tool1Lib ");
+            Console.Write("\n ===============\n");
+            TcpListener replies = new TcpListener(IPAddress.Loopback, 2048);
+            replies.Start();
+            using (Tool1Lib lib = new Tool1Lib())
+            {
+                Message msg = new Message("MBUI", "MBLIB", "");
+                msg.saddr = "localhost";
+                msg.sport = "2048";
+                msg.daddr = "localhost";
+                msg.dport = AWrapper.port.ToString();
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    msg.body = line;
+                    lib.PostRemoteMessage(msg);
+                    using (TcpClient client = replies.AcceptTcpClient())
+                    using (StreamReader reader = new StreamReader(client.GetStream()))
+                        Console.Write("\n  reply: {0}", new Message(reader.ReadToEnd()).body);
+                }
+            }
+            replies.Stop();
         }
     }
 }
