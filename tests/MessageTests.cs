@@ -33,6 +33,7 @@ public class MessageTests
                 new[] { back.source, back.saddr, back.sport, back.destin, back.daddr, back.dport, back.body });
         }
         Message.indented(false);
+        Assert.Equal("", new Message(new Message("MBUI", "MBLIB", "").ToString()).body);
         Message part = new Message("<msg><source type=\"MBUI\" /><body>hi</body></msg>");
         Assert.Equal(new[] { "MBUI", "", "", "", "", "", "hi" },
             new[] { part.source, part.saddr, part.sport, part.destin, part.daddr, part.dport, part.body });

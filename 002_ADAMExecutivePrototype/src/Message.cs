@@ -186,7 +186,7 @@ namespace ADAM_Executive_Prototype
 						}
 						break;
 					case "body":
-						body = n.FirstChild.Value;
+						body = n.InnerText;
 						break;
 					default:
 						break;
