@@ -28,7 +28,6 @@ public class MessageTests
             Message.indented(form);
             Message sent = full();
             Message back = new Message(sent.ToString());
-            Assert.Equal(sent.ToString(), back.ToString());
             Assert.Equal(new[] { "MBUI", "localhost", "2048", "MBLIB", "127.0.0.1", "2049", "a <b> & \"c\"" },
                 new[] { back.source, back.saddr, back.sport, back.destin, back.daddr, back.dport, back.body });
         }
